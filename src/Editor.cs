@@ -70,21 +70,25 @@ namespace Zentevik.GALNENIA.SmIa.Editor {
 		}
 		
 
+		// The level last set; Warning until then, as the trace starts.
+		LogLevel logLevelMaximum = LogLevel.Warning;
+
 		public LogLevel LogLevelMaximum
 		{
-			// Always reports Debug, whatever was last set.
-			get { return LogLevel.Debug;}			
+			// Reports the level last set.
+			get { return logLevelMaximum;}			
 			set
 			{
-				// Maps the public level onto the trace level. SpeechMagicAndErrors and NoTrace
-				// give the same value, and unknown values fall back to -1.
+				// Maps the public level onto the trace level that it names, and unknown values
+				// fall back to -1.
+				logLevelMaximum = value;
 				switch ((LogLevel) value)
 				{
-					case LogLevel.Debug:     logLevel = SmIaErrorLevel.Fatal; break;
-					case LogLevel.Warning:   logLevel = SmIaErrorLevel.Info; break;
-					case LogLevel.OnlyErrors:logLevel = SmIaErrorLevel.Warning; break;
-					case LogLevel.SpeechMagicAndErrors:  logLevel = SmIaErrorLevel.Debug; break;
-					case LogLevel.NoTrace:   logLevel = SmIaErrorLevel.Debug;  break;
+					case LogLevel.Debug:     logLevel = SmIaErrorLevel.Debug; break;
+					case LogLevel.Warning:   logLevel = SmIaErrorLevel.Warning; break;
+					case LogLevel.OnlyErrors:logLevel = SmIaErrorLevel.Error; break;
+					case LogLevel.SpeechMagicAndErrors:  logLevel = SmIaErrorLevel.Info; break;
+					case LogLevel.NoTrace:   logLevel = SmIaErrorLevel.Fatal;  break;
 					default:                 logLevel = (SmIaErrorLevel) (-1); break;
 				}
 				SmIaTrace.SetLogLevel(logLevel);
