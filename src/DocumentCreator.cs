@@ -221,6 +221,8 @@ namespace Zentevik.GALNENIA.SmIa.Editor {
             // QueryInterface leaves result at zero when the object does not support the interface.
             Marshal.QueryInterface(unk, ref guid, out result);
             bool ret = (result != IntPtr.Zero);
+            if (ret) Marshal.Release(result);
+            Marshal.Release(unk);
             return ret;
         }
         

@@ -129,6 +129,7 @@ namespace Zentevik.GALNENIA.SmIa.Editor {
 				// A missing value reads as empty and fails below. A non-string value makes the
 				// cast throw.
 				configPath = (string)magicKey.GetValue(magicClientBin, "");
+				magicKey.Close();
 				if (configPath!=null && configPath.Length==0)
 				{
 					EditorLog.Trace("SmIaEditor", "Editor", "ConfigPath entry missing", SmIaErrorLevel.Fatal);

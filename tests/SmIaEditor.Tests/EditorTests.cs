@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -82,6 +83,8 @@ namespace SmIaEditor.Tests {
 			Assert.Equal("dictation", document.Id);
 			Assert.Same(control, TestDocument.Last.Control);
 			Assert.Equal("addin7", TestDocument.Last.AddinId);
+			// The check releases what it takes: only this AddRef is left to release.
+			Assert.Equal(0, Marshal.Release(Marshal.GetIUnknownForObject(control)));
 		}
 
 		[Fact]
