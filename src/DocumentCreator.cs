@@ -438,25 +438,25 @@ namespace Zentevik.GALNENIA.SmIa.Editor {
         /// <summary>
         /// Checks whether a requested type matches a type from the config
         /// </summary>
-        /// <param name="type1"></param>
-        /// <param name="type2"></param>
+        /// <param name="requestedType"></param>
+        /// <param name="typeFromConfig"></param>
         /// <returns></returns>
-        private static bool IsTypeMatching(string type1, string type2)
+        private static bool IsTypeMatching(string requestedType, string typeFromConfig)
         {
             // requested type is equal to type from config
-            if (type1 == type2)
+            if (requestedType == typeFromConfig)
                 return true;
 
             // check if type was created through .NET
             // if so comaring base type
-            int i = type1.IndexOf(".app");
+            int i = requestedType.IndexOf(".app");
             if (i < 0) // no
                 return false;
             // Otherwise the part before ".app" must start the config type. Example: "Edit.app.3"
             // gives "Edit", which matches both "Edit" and "EditBox". A type starting with ".app"
             // gives an empty prefix, which matches every entry.
-            type1 = type1.Substring(0,i);
-            return type2.IndexOf(type1)==0;
+            requestedType = requestedType.Substring(0,i);
+            return typeFromConfig.IndexOf(requestedType)==0;
         }
         /// <summary>
         /// Config entries are tried in order and the first match wins. Without a match the result
