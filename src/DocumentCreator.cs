@@ -164,8 +164,7 @@ namespace Zentevik.GALNENIA.SmIa.Editor {
 			// "c:\sdk\bin\SmIaEditor.pol" loads "c:\sdk\bin\.\Text.dll".
 			using (EditorLog e = new EditorLog("DocumentCreator", "LoadAssembly", name)) {
                 Assembly asm = null;
-                string dir = "";
-                dir = Path.GetDirectoryName(name).ToLower();
+                string dir = Path.GetDirectoryName(name).ToLower();
                 if (dir != null && dir.Length>0) 
                 {
                     if (dir == ".") 

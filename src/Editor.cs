@@ -82,7 +82,7 @@ namespace Zentevik.GALNENIA.SmIa.Editor {
 				// Maps the public level onto the trace level that it names, and unknown values
 				// fall back to -1.
 				logLevelMaximum = value;
-				switch ((LogLevel) value)
+				switch (value)
 				{
 					case LogLevel.Debug:     logLevel = SmIaErrorLevel.Debug; break;
 					case LogLevel.Warning:   logLevel = SmIaErrorLevel.Warning; break;
